@@ -4,6 +4,8 @@ using Il2CppSLZ.Marrow;
 using MelonLoader;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(BodyRigTools.Mod), "BodyRigTools", "1.0.0", "BodyRigTools developers")]
+
 namespace BodyRigTools
 {
     public class Mod : MelonMod
