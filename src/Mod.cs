@@ -116,7 +116,9 @@ namespace BodyRigTools
             if (list.Count == 0) return false;
             // Visuals whose collider was destroyed along with its object compare equal to null
             // here and are skipped.
-            foreach (var go in list) if (go != null) Object.Destroy(go);
+            // The material copy that MakeViz gave each visual is not destroyed with it.
+            foreach (var go in list)
+                if (go != null) { Object.Destroy(go.GetComponent<Renderer>().material); Object.Destroy(go); }
             list.Clear();
             return true;
         }

@@ -28,7 +28,7 @@ namespace UnityEngine
                 component.gameObject.Components.Remove(component);
                 return;
             }
-            var go = (GameObject)obj;
+            if (obj is not GameObject go) return; // an asset such as a material
             foreach (var t in go.transform.GetComponentsInChildren<Transform>(true)) GameObject.Scene.Remove(t.gameObject);
             go.transform.SetParent(null, false);
         }
@@ -127,7 +127,7 @@ namespace UnityEngine
 
     public class Renderer : Component { public Material material { get; } = new Material(); }
 
-    public class Material { public Color color; }
+    public class Material : Object { public Color color; }
 
     public class Collider : Component { }
 
