@@ -116,7 +116,7 @@ namespace BodyRigTools
             if (list.Count == 0) return false;
             // Visuals whose collider was destroyed along with its object compare equal to null
             // here and are skipped.
-            // The material copy that MakeViz gave each visual is not destroyed with it.
+            // Destroying a visual leaves the material copy MakeViz gave it, so that goes first.
             foreach (var go in list)
                 if (go != null) { Object.Destroy(go.GetComponent<Renderer>().material); Object.Destroy(go); }
             list.Clear();
